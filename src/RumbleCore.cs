@@ -14,7 +14,6 @@ using Microsoft.Xna.Framework.Media;
 
 namespace NightOfDoom2
 {
-	//I need one of these. this is just the skeleton
 	class RumbleCore
 	{
 		//Player rumble timers.
@@ -52,6 +51,11 @@ namespace NightOfDoom2
 		/// <param name="low"></param>
 		public static void Rumble(PlayerIndex Index, int duration, float high, float low)
 		{
+			if (Index == PlayerIndex.One) { Player1Rumble = duration; }
+			if (Index == PlayerIndex.Two) { Player2Rumble = duration; }
+			if (Index == PlayerIndex.Three) { Player3Rumble = duration; }
+			if (Index == PlayerIndex.Four) { Player4Rumble = duration; }
+			GamePad.SetVibration(Index, low, high);
 		}
 	}
 }

@@ -97,7 +97,7 @@ namespace NightOfDoom2.Graphics
         public static void Draw(GraphicsDevice Device, GameTime Time, Camera Cam, int player)
         {
             // turn the depth buffer on becasue we are now drawing 3D models:
-            Device.RenderState.DepthBufferEnable = true;
+            Device.DepthStencilState = DepthStencilState.Default;
 
             // for every model that's in the Render List
             for (int e = 0; e < MAXRENDERMODELS; e++)

@@ -15,7 +15,6 @@ using Microsoft.Xna.Framework.Input;
 using XNAnimation;
 using XNAnimation.Controllers;
 using XNAnimation.Effects;
-using XNAnimation.Media;
 
 namespace NightOfDoom2.Graphics
 {

@@ -1,0 +1,211 @@
+// Test helpers: one game for all tests, started as Program.Main starts it, and the input the game
+// reads (keys and pads through SDL, which MonoGame reads them from).
+using System;
+using System.Collections.Concurrent;
+using System.Runtime.InteropServices;
+using System.Threading;
+using System.Threading.Tasks;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
+using NightOfDoom2;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace NightOfDoom2.Tests
+{
+    [CollectionDefinition("Game")]
+    public class GameCollection : ICollectionFixture<GameFixture>
+    {
+    }
+
+    /// <summary>
+    /// Runs Game1 on a thread of its own, the way Program.Main runs it, with a component that
+    /// runs the tests' actions on the game's thread between frames.
+    /// </summary>
+    public class GameFixture : IDisposable
+    {
+        public Game1 Game;
+        public int Frame;
+        Exception Failure;
+        readonly ConcurrentQueue<Action> Actions = new ConcurrentQueue<Action>();
+        readonly Thread GameThread;
+
+        class Driver : GameComponent
+        {
+            readonly GameFixture Fixture;
+            public Driver(Game game, GameFixture fixture) : base(game) { Fixture = fixture; }
+            public override void Update(GameTime gameTime)
+            {
+                Fixture.Frame++;
+                while (Fixture.Actions.TryDequeue(out Action action))
+                    action();
+            }
+        }
+
+        public GameFixture()
+        {
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", System.IO.Path.Combine(System.IO.Path.GetTempPath(), "nod2-tests-" + Environment.ProcessId));
+            TaskCompletionSource started = new TaskCompletionSource();
+            GameThread = new Thread(() =>
+            {
+                try
+                {
+                    using (Game1 game = new Game1())
+                    {
+                        Game = game;
+                        game.Components.Add(new Driver(game, this));
+                        started.SetResult();
+                        game.Run();
+                    }
+                }
+                catch (Exception e)
+                {
+                    Failure = e;
+                    started.TrySetException(e);
+                }
+            });
+            GameThread.Start();
+            started.Task.Wait();
+            Frames(1);
+        }
+
+        /// <summary>
+        /// Runs f on the game's thread after the current frame's update and returns its result.
+        /// </summary>
+        public T Get<T>(Func<T> f)
+        {
+            TaskCompletionSource<T> done = new TaskCompletionSource<T>(TaskCreationOptions.RunContinuationsAsynchronously);
+            Actions.Enqueue(() =>
+            {
+                try { done.SetResult(f()); }
+                catch (Exception e) { done.SetException(e); }
+            });
+            if (!done.Task.Wait(TimeSpan.FromSeconds(60)))
+                throw new TimeoutException("the game stopped updating", Failure);
+            return done.Task.Result;
+        }
+
+        public void Do(Action a)
+        {
+            Get(() => { a(); return 0; });
+        }
+
+        public void Frames(int n)
+        {
+            int end = Get(() => Frame) + n;
+            while (Get(() => Frame) < end) { }
+        }
+
+        /// <summary>
+        /// Waits, frame by frame, until the condition holds on the game's thread.
+        /// </summary>
+        public void WaitFor(Func<bool> condition, int maxFrames = 3000)
+        {
+            for (int i = 0; i < maxFrames; i++)
+            {
+                if (Get(condition))
+                    return;
+            }
+            Assert.Fail("the condition did not come true in " + maxFrames + " frames");
+        }
+
+        public void Dispose()
+        {
+            Do(() => Game.Exit());
+            GameThread.Join(10000);
+        }
+    }
+
+    /// <summary>
+    /// Keys and virtual pads pushed into SDL, the library MonoGame reads input from.
+    /// </summary>
+    public static unsafe class Input
+    {
+        static readonly IntPtr Sdl = NativeLibrary.Load("libSDL2-2.0.so.0", typeof(Game).Assembly, null);
+        static readonly delegate* unmanaged<byte*, int> PushEvent = (delegate* unmanaged<byte*, int>)NativeLibrary.GetExport(Sdl, "SDL_PushEvent");
+        static readonly delegate* unmanaged<int, int, int, int, int> AttachVirtual = (delegate* unmanaged<int, int, int, int, int>)NativeLibrary.GetExport(Sdl, "SDL_JoystickAttachVirtual");
+        static readonly delegate* unmanaged<int, IntPtr> JoystickOpen = (delegate* unmanaged<int, IntPtr>)NativeLibrary.GetExport(Sdl, "SDL_JoystickOpen");
+        static readonly delegate* unmanaged<IntPtr, int, byte, int> SetButton = (delegate* unmanaged<IntPtr, int, byte, int>)NativeLibrary.GetExport(Sdl, "SDL_JoystickSetVirtualButton");
+        static readonly delegate* unmanaged<IntPtr, int, short, int> SetAxis = (delegate* unmanaged<IntPtr, int, short, int>)NativeLibrary.GetExport(Sdl, "SDL_JoystickSetVirtualAxis");
+        static readonly IntPtr[] Pads = new IntPtr[4];
+
+        public const int A = 0, B = 1, X = 2, Start = 6, LeftShoulder = 9, RightShoulder = 10;
+        public const int LeftY = 1, RightX = 2, LeftTrigger = 4, RightTrigger = 5;
+
+        static int SdlKey(Keys key)
+        {
+            if (key >= Keys.A && key <= Keys.Z) return 'a' + (key - Keys.A);
+            if (key >= Keys.F1 && key <= Keys.F12) return 0x4000003A + (key - Keys.F1);
+            switch (key)
+            {
+                case Keys.Enter: return 13;
+                case Keys.Escape: return 27;
+                case Keys.Delete: return 127;
+                case Keys.Up: return 0x40000052;
+                case Keys.Down: return 0x40000051;
+                case Keys.Left: return 0x40000050;
+                case Keys.Right: return 0x4000004F;
+                case Keys.PageUp: return 0x4000004B;
+                case Keys.PageDown: return 0x4000004E;
+                case Keys.LeftShift: return 0x400000E1;
+            }
+            throw new ArgumentException(key.ToString());
+        }
+
+        public static void Key(Keys key, bool down)
+        {
+            byte* ev = stackalloc byte[56];
+            new Span<byte>(ev, 56).Clear();
+            *(uint*)ev = down ? 0x300u : 0x301u;
+            ev[12] = (byte)(down ? 1 : 0);
+            *(int*)(ev + 20) = SdlKey(key);
+            PushEvent(ev);
+        }
+
+        /// <summary>
+        /// Holds the key down for a few frames, then lets it go.
+        /// </summary>
+        public static void Press(GameFixture game, Keys key, int frames = 3)
+        {
+            Key(key, true);
+            game.Frames(frames);
+            Key(key, false);
+            game.Frames(2);
+        }
+
+        /// <summary>
+        /// Attaches virtual pads, SDL game controllers, until index is connected.
+        /// </summary>
+        public static void ConnectPad(GameFixture game, PlayerIndex index)
+        {
+            for (int i = 0; i <= (int)index; i++)
+            {
+                if (Pads[i] == IntPtr.Zero)
+                {
+                    int device = game.Get(() => AttachVirtual(1, 6, 15, 0));
+                    Pads[i] = game.Get(() => JoystickOpen(device));
+                }
+            }
+            game.WaitFor(() => GamePad.GetState(index).IsConnected, 300);
+        }
+
+        public static void Button(GameFixture game, PlayerIndex index, int button, bool down)
+        {
+            game.Do(() => SetButton(Pads[(int)index], button, (byte)(down ? 1 : 0)));
+        }
+
+        public static void Axis(GameFixture game, PlayerIndex index, int axis, short value)
+        {
+            game.Do(() => SetAxis(Pads[(int)index], axis, value));
+        }
+
+        public static void PressButton(GameFixture game, PlayerIndex index, int button, int frames = 3)
+        {
+            Button(game, index, button, true);
+            game.Frames(frames);
+            Button(game, index, button, false);
+            game.Frames(2);
+        }
+    }
+}
