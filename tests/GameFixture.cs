@@ -2,12 +2,14 @@
 // reads (keys and pads through SDL, which MonoGame reads them from).
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using System.Threading;
 using System.Threading.Tasks;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using NightOfDoom2;
+using NightOfDoom2.Gamespace;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -27,6 +29,10 @@ namespace NightOfDoom2.Tests
     {
         public Game1 Game;
         public int Frame;
+        /// <summary>
+        /// Runs on the game's thread at the end of every update while it is set.
+        /// </summary>
+        public Action EachFrame;
         Exception Failure;
         readonly ConcurrentQueue<Action> Actions = new ConcurrentQueue<Action>();
         readonly Thread GameThread;
@@ -38,6 +44,7 @@ namespace NightOfDoom2.Tests
             public override void Update(GameTime gameTime)
             {
                 Fixture.Frame++;
+                Fixture.EachFrame?.Invoke();
                 while (Fixture.Actions.TryDequeue(out Action action))
                     action();
             }
@@ -108,6 +115,28 @@ namespace NightOfDoom2.Tests
                     return;
             }
             Assert.Fail("the condition did not come true in " + maxFrames + " frames");
+        }
+
+        /// <summary>
+        /// Starts a round for the given pads (none: GameCore.Init gives pad One), loading the
+        /// models first as the loading screen does, and waits for the extras that the round
+        /// loads on its own thread.
+        /// </summary>
+        public void StartRound(params PlayerIndex[] pads)
+        {
+            foreach (PlayerIndex pad in pads)
+                Input.ConnectPad(this, pad);
+            Do(() =>
+            {
+                Game1.LoadModels();
+                Game1.ActivePlayers = 1;
+                GameCore.Paused = false;
+                GameCore.Pausecooldown = 0;
+                GameCore.Init(new List<PlayerIndex>(pads));
+                Game1.CurrentGameState = Game1.GameState.Game;
+                GameCore.NoZombies = false;
+            });
+            WaitFor(() => Game1.Loadextras);
         }
 
         public void Dispose()

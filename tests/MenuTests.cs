@@ -82,5 +82,35 @@ namespace NightOfDoom2.Tests
             Assert.Equal(0, G.Get(() => MenuCore.currentselection));
             Assert.True(G.Get(() => SpriteShown(1, 36) && !SpriteShown(1, 4)));
         }
+
+        [Fact]
+        public void PadsJoinAndLeaveThenEnterLoadsAndAStartsTheRoundWithTheJoinedPads()
+        {
+            Input.ConnectPad(G, PlayerIndex.Three);
+            G.Do(() =>
+            {
+                Game1.CurrentGameState = Game1.GameState.Menu;
+                MenuCore.menustate = 3;
+                MenuCore.Edit = false;
+                MenuCore.ControllingPlayer = PlayerIndex.One;
+                MenuCore.ControlCooldown = 0;
+                MenuCore.PlayerOrder.Clear();
+            });
+            Input.PressButton(G, PlayerIndex.One, Input.A);
+            Input.PressButton(G, PlayerIndex.Three, Input.A);
+            Input.PressButton(G, PlayerIndex.Two, Input.A);
+            Input.PressButton(G, PlayerIndex.Two, Input.B);
+            Assert.Equal(new[] { PlayerIndex.One, PlayerIndex.Three }, G.Get(() => MenuCore.PlayerOrder.ToArray()));
+            Input.Press(G, Keys.Enter);
+            Assert.Equal(4, G.Get(() => MenuCore.menustate));
+            G.WaitFor(() => Game1.ContentLoaded, 6000);
+            G.WaitFor(() => MenuCore.ControlCooldown == 0);
+            Input.PressButton(G, PlayerIndex.One, Input.A);
+            Assert.Equal(Game1.GameState.Game, G.Get(() => Game1.CurrentGameState));
+            Assert.Equal(2, G.Get(() => Game1.ActivePlayers));
+            Assert.Equal(new[] { 1, 3 }, G.Get(() => Gamespace.GameCore.PlayerList.Select(p => p.PlayerNumber).ToArray()));
+            G.Frames(120);
+            System.Diagnostics.Process.Start("import", "-window root /tmp/round2.png").WaitForExit();
+        }
     }
 }
