@@ -22,8 +22,10 @@ namespace NightOfDoom2.Tests
     }
 
     /// <summary>
-    /// Runs Game1 on a thread of its own, the way Program.Main runs it, with a component that
-    /// runs the tests' actions on the game's thread between frames.
+    /// Runs Game1 on a thread of its own, the way Program.Main runs it, in step with the tests: a
+    /// component at the end of each update holds the game until the tests' next command, runs
+    /// their code on the game's thread between frames, and lets exactly as many frames run as
+    /// they ask for.
     /// </summary>
     public class GameFixture : IDisposable
     {
@@ -34,7 +36,9 @@ namespace NightOfDoom2.Tests
         /// </summary>
         public Action EachFrame;
         Exception Failure;
-        readonly ConcurrentQueue<Action> Actions = new ConcurrentQueue<Action>();
+        int Free;
+        TaskCompletionSource FramesDone;
+        readonly BlockingCollection<Action> Commands = new BlockingCollection<Action>();
         readonly Thread GameThread;
 
         class Driver : GameComponent
@@ -45,15 +49,26 @@ namespace NightOfDoom2.Tests
             {
                 Fixture.Frame++;
                 Fixture.EachFrame?.Invoke();
-                while (Fixture.Actions.TryDequeue(out Action action))
-                    action();
+                if (Fixture.Free > 0 && --Fixture.Free > 0)
+                    return;
+                Fixture.FramesDone?.TrySetResult();
+                foreach (Action command in Fixture.Commands.GetConsumingEnumerable())
+                {
+                    command();
+                    if (Fixture.Free > 0)
+                    {
+                        // The time the game was held doesn't count: no catching up on frames,
+                        // which would run them without reading input in between.
+                        Game.ResetElapsedTime();
+                        return;
+                    }
+                }
             }
         }
 
         public GameFixture()
         {
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", System.IO.Path.Combine(System.IO.Path.GetTempPath(), "nod2-tests-" + Environment.ProcessId));
-            TaskCompletionSource started = new TaskCompletionSource();
             GameThread = new Thread(() =>
             {
                 try
@@ -62,34 +77,30 @@ namespace NightOfDoom2.Tests
                     {
                         Game = game;
                         game.Components.Add(new Driver(game, this));
-                        started.SetResult();
                         game.Run();
                     }
                 }
                 catch (Exception e)
                 {
                     Failure = e;
-                    started.TrySetException(e);
                 }
             });
             GameThread.Start();
-            started.Task.Wait();
             Frames(1);
         }
 
         /// <summary>
-        /// Runs f on the game's thread after the current frame's update and returns its result.
+        /// Runs f on the game's thread, between frames, and returns its result.
         /// </summary>
         public T Get<T>(Func<T> f)
         {
             TaskCompletionSource<T> done = new TaskCompletionSource<T>(TaskCreationOptions.RunContinuationsAsynchronously);
-            Actions.Enqueue(() =>
+            Commands.Add(() =>
             {
                 try { done.SetResult(f()); }
                 catch (Exception e) { done.SetException(e); }
             });
-            if (!done.Task.Wait(TimeSpan.FromSeconds(60)))
-                throw new TimeoutException("the game stopped updating", Failure);
+            Wait(done.Task);
             return done.Task.Result;
         }
 
@@ -98,14 +109,27 @@ namespace NightOfDoom2.Tests
             Get(() => { a(); return 0; });
         }
 
-        public void Frames(int n)
+        void Wait(Task task)
         {
-            int end = Get(() => Frame) + n;
-            while (Get(() => Frame) < end) { }
+            while (!task.Wait(100))
+            {
+                if (Failure != null || !GameThread.IsAlive)
+                    throw new InvalidOperationException("the game stopped", Failure);
+            }
         }
 
         /// <summary>
-        /// Waits, frame by frame, until the condition holds on the game's thread.
+        /// Lets exactly n frames run.
+        /// </summary>
+        public void Frames(int n)
+        {
+            TaskCompletionSource done = new TaskCompletionSource(TaskCreationOptions.RunContinuationsAsynchronously);
+            Commands.Add(() => { FramesDone = done; Free = n; });
+            Wait(done.Task);
+        }
+
+        /// <summary>
+        /// Runs frame by frame until the condition holds on the game's thread.
         /// </summary>
         public void WaitFor(Func<bool> condition, int maxFrames = 3000)
         {
@@ -113,6 +137,7 @@ namespace NightOfDoom2.Tests
             {
                 if (Get(condition))
                     return;
+                Frames(1);
             }
             Assert.Fail("the condition did not come true in " + maxFrames + " frames");
         }
@@ -141,7 +166,7 @@ namespace NightOfDoom2.Tests
 
         public void Dispose()
         {
-            Do(() => Game.Exit());
+            Commands.Add(() => { Game.Exit(); Free = int.MaxValue; });
             GameThread.Join(10000);
         }
     }

@@ -2,6 +2,8 @@ using System;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
+using Microsoft.Xna.Framework.GamerServices;
+using NightOfDoom2.Gamespace;
 using NightOfDoom2.Graphics;
 using NightOfDoom2.Menu;
 using Xunit;
@@ -111,6 +113,199 @@ namespace NightOfDoom2.Tests
             Assert.Equal(new[] { 1, 3 }, G.Get(() => Gamespace.GameCore.PlayerList.Select(p => p.PlayerNumber).ToArray()));
             G.Frames(120);
             System.Diagnostics.Process.Start("import", "-window root /tmp/round2.png").WaitForExit();
+        }
+
+        void Select(int entry)
+        {
+            AtMainMenu();
+            G.Do(() => MenuCore.currentselection = entry);
+            Input.Press(G, Keys.Enter);
+        }
+
+        [Fact]
+        public void OptionsCycleDifficultyAndFlipViewInvertThenEscapeGoesBack()
+        {
+            G.Do(() => { GameCore.Difficulty = 2; GameCore.ViewInvert = false; MenuCore.OptionSelect = 0; });
+            Select(1);
+            Assert.Equal(6, G.Get(() => MenuCore.menustate));
+            G.WaitFor(() => MenuCore.ControlCooldown == 0);
+            Assert.True(G.Get(() => TextShown("Normal") && TextShown("Total Zombies Killed:" + SaveData.ZombiesKilled)));
+            foreach (int difficulty in new[] { 3, 1, 2 })
+            {
+                Input.Press(G, Keys.Enter);
+                Assert.Equal(difficulty, G.Get(() => GameCore.Difficulty));
+                G.WaitFor(() => MenuCore.ControlCooldown == 0);
+            }
+            Input.Press(G, Keys.Down);
+            G.WaitFor(() => MenuCore.ControlCooldown == 0);
+            Input.Press(G, Keys.Enter);
+            Assert.True(G.Get(() => GameCore.ViewInvert && TextShown("Inverted")));
+            G.WaitFor(() => MenuCore.ControlCooldown == 0);
+            Input.Press(G, Keys.Escape);
+            Assert.Equal(2, G.Get(() => MenuCore.menustate));
+            G.Do(() => GameCore.ViewInvert = false);
+        }
+
+        [Fact]
+        public void HighScoresShowTheNineRowsAndEscapeGoesBack()
+        {
+            Select(3);
+            Assert.Equal(5, G.Get(() => MenuCore.menustate));
+            Assert.Equal(18, G.Get(() => ScreenTextManager.TextList.Count(t => t.Active && (t.Position.X == 440 || t.Position.X == 780))));
+            G.WaitFor(() => MenuCore.ControlCooldown == 0);
+            Input.Press(G, Keys.Escape);
+            Assert.Equal(2, G.Get(() => MenuCore.menustate));
+        }
+
+        [Fact]
+        public void CreditsOpenFromTheThirdEntryAndBGoesBack()
+        {
+            Select(2);
+            Assert.True(G.Get(() => MenuCore.menustate == 7 && SpriteShown(1, 35)));
+            G.WaitFor(() => MenuCore.ControlCooldown == 0);
+            Input.PressButton(G, PlayerIndex.One, Input.B);
+            Assert.Equal(2, G.Get(() => MenuCore.menustate));
+        }
+
+        [Fact]
+        public void QuitEntryAsksTheGameToExit()
+        {
+            G.WaitFor(() => Game1.Loadextras || !Game1.ContentLoaded);
+            bool quit = false;
+            G.EachFrame = () => { if (Game1.FlagQuit) { quit = true; Game1.FlagQuit = false; } };
+            try
+            {
+                Select(4);
+                Assert.True(G.Get(() => quit));
+            }
+            finally
+            {
+                G.EachFrame = null;
+            }
+        }
+
+        [Fact]
+        public void PurchaseWithXChangesNothingForAnUnpaidLocalProfile()
+        {
+            AtMainMenu();
+            Input.PressButton(G, PlayerIndex.One, Input.X);
+            Assert.True(G.Get(() => MenuCore.menustate == 2 && Guide.IsTrialMode && SpriteShown(1, 36)));
+        }
+
+        [Fact]
+        public void TrialModeStartsNoStorageReportsNoScoreAndMarksTheRound()
+        {
+            AtMainMenu();
+            bool started = G.Get(() => MenuCore.LoadStorage);
+            G.Do(() => { MenuCore.LoadStorage = false; SaveData.Highscorelist = Enumerable.Range(0, 9).Select(i => new HighScore()).ToArray(); SaveData.ZombiesKilled = 0; });
+            G.Frames(2);
+            Assert.False(G.Get(() => MenuCore.LoadStorage));
+            G.Do(() => MenuCore.LoadStorage = started);
+            G.Do(() => MenuCore.ReportScore(10, "Player1"));
+            Assert.True(G.Get(() => SaveData.ZombiesKilled == 0 && SaveData.Highscorelist.All(h => h.Score == 0)));
+            G.StartRound();
+            Assert.True(G.Get(() => GameCore.TrailGame));
+            G.Do(() => Game1.CurrentGameState = Game1.GameState.Menu);
+        }
+
+        /// <summary>
+        /// Paid, as only a test may make the billing stand-in: the main menu starts the storage.
+        /// </summary>
+        void Paid(Action test)
+        {
+            Guide.SimulateTrialMode = false;
+            try
+            {
+                AtMainMenu();
+                G.Do(() => { SaveData.ZombiesKilled = 0; SaveData.Highscorelist = Enumerable.Range(0, 9).Select(i => new HighScore()).ToArray(); });
+                G.Frames(3);
+                Assert.True(G.Get(() => MenuCore.LoadStorage));
+                test();
+            }
+            finally
+            {
+                Guide.SimulateTrialMode = true;
+                G.Do(() => Game1.CurrentGameState = Game1.GameState.Menu);
+            }
+        }
+
+        [Fact]
+        public void APaidRoundReportsEachPlayersScoreUnderItsGamertagWhenItEnds()
+        {
+            Paid(() =>
+            {
+                G.StartRound(PlayerIndex.One, PlayerIndex.Two);
+                G.Do(() =>
+                {
+                    GameCore.NoZombies = true;
+                    GameCore.PlayerList[0].Score = 7;
+                    GameCore.PlayerList[1].Score = 3;
+                    foreach (Player p in GameCore.PlayerList) p.Health = 0;
+                });
+                G.WaitFor(() => Game1.CurrentGameState == Game1.GameState.Menu, 400);
+                Assert.Equal(10, G.Get(() => SaveData.ZombiesKilled));
+                Assert.Equal(new[] { "Player1:7", "Player2:3", "BLANK:0" }, G.Get(() => SaveData.Highscorelist.Take(3).Select(h => h.Player + ":" + h.Score).ToArray()));
+            });
+        }
+
+        [Fact]
+        public void ReportedScoresAreSavedAndReadBackAtTheNextStart()
+        {
+            Paid(() =>
+            {
+                G.Do(() => { MenuCore.ReportScore(20, "Player1"); MenuCore.ReportScore(30, "Player2"); });
+                G.Do(() => { SaveData.ZombiesKilled = 0; SaveData.Highscorelist = Enumerable.Range(0, 9).Select(i => new HighScore()).ToArray(); });
+                G.Do(() => SaveGameManager.StartStorage(G.Game, G.Game.Components));
+                Assert.True(G.Get(() => SaveGameManager.manager.GetSavedData()));
+                Assert.Equal(50, G.Get(() => SaveData.ZombiesKilled));
+                Assert.Equal(new[] { "Player2:30", "Player1:20", "BLANK:0" }, G.Get(() => SaveData.Highscorelist.Take(3).Select(h => h.Player + ":" + h.Score).ToArray()));
+            });
+        }
+
+        [Fact]
+        public void ReportScoreInsertsAboveTheFirstLowerScoreAndDropsTheLast()
+        {
+            Paid(() =>
+            {
+                G.Do(() =>
+                {
+                    for (int i = 0; i < 9; i++) SaveData.Highscorelist[i].Score = 90 - i * 10;
+                    MenuCore.ReportScore(45, "new");
+                    MenuCore.ReportScore(40, "equal");
+                });
+                Assert.Equal(new[] { 90, 80, 70, 60, 50, 45, 40, 40, 30 }, G.Get(() => SaveData.Highscorelist.Select(h => h.Score).ToArray()));
+                Assert.Equal("equal", G.Get(() => SaveData.Highscorelist[7].Player));
+            });
+        }
+
+        [Fact]
+        public void AddPlayerJoinsAPadOnceAndTheControllingPadCannotLeave()
+        {
+            Input.ConnectPad(G, PlayerIndex.Two);
+            Input.Button(G, PlayerIndex.Two, Input.A, true);
+            G.Frames(2);
+            G.Do(() => { MenuCore.PlayerOrder.Clear(); MenuCore.ControllingPlayer = PlayerIndex.Two; MenuCore.AddPlayer(PlayerIndex.Two); MenuCore.AddPlayer(PlayerIndex.Two); });
+            Input.Button(G, PlayerIndex.Two, Input.A, false);
+            Input.Button(G, PlayerIndex.Two, Input.B, true);
+            G.Frames(2);
+            G.Do(() => MenuCore.AddPlayer(PlayerIndex.Two));
+            Input.Button(G, PlayerIndex.Two, Input.B, false);
+            Assert.Equal(new[] { PlayerIndex.Two }, G.Get(() => MenuCore.PlayerOrder.ToArray()));
+        }
+
+        [Fact]
+        public void TheLoadedScreenWaitsForItsCooldownBeforeStartingTheRound()
+        {
+            G.StartRound();
+            AtMainMenu();
+            G.Do(() => { MenuCore.PlayerOrder.Clear(); MenuCore.menustate = 4; MenuCore.ControlCooldown = 20; });
+            Input.Button(G, PlayerIndex.One, Input.A, true);
+            G.Frames(10);
+            Assert.Equal(Game1.GameState.Menu, G.Get(() => Game1.CurrentGameState));
+            G.WaitFor(() => Game1.CurrentGameState == Game1.GameState.Game, 30);
+            Input.Button(G, PlayerIndex.One, Input.A, false);
+            Assert.Equal(new[] { PlayerIndex.One }, G.Get(() => MenuCore.PlayerOrder.ToArray()));
+            G.Do(() => Game1.CurrentGameState = Game1.GameState.Menu);
         }
     }
 }

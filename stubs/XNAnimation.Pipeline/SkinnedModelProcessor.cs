@@ -25,20 +25,23 @@ namespace XNAnimation.Pipeline
             SkinnedModelContent result = new SkinnedModelContent();
             IList<BoneContent> bones = MeshHelper.FlattenSkeleton(skeleton);
             Dictionary<string, int> boneIndices = new Dictionary<string, int>();
-            // The root bone's pose is kept relative to the model root, whatever lies between.
-            Matrix aboveSkeleton = skeleton.Parent != null ? skeleton.Parent.AbsoluteTransform : Matrix.Identity;
+            // Poses are kept in the space of the scene root, like the flattened meshes (drawing
+            // applies the root's own transform through the mesh's parent bone).
+            Matrix toRoot = Matrix.Invert(input.AbsoluteTransform);
+            Matrix aboveSkeleton = (skeleton.Parent != null ? skeleton.Parent.AbsoluteTransform : Matrix.Identity) * toRoot;
             for (int i = 0; i < bones.Count; i++)
             {
                 SkinnedBoneContent bone = new SkinnedBoneContent();
                 bone.Name = bones[i].Name;
                 bone.ParentIndex = i == 0 ? -1 : bones.IndexOf((BoneContent)bones[i].Parent);
                 bone.BindPose = i == 0 ? bones[i].Transform * aboveSkeleton : bones[i].Transform;
-                bone.InverseBindPose = Matrix.Invert(bones[i].AbsoluteTransform);
+                bone.InverseBindPose = Matrix.Invert(bones[i].AbsoluteTransform * toRoot);
                 result.Bones.Add(bone);
                 boneIndices[bone.Name] = i;
             }
 
-            foreach (KeyValuePair<string, AnimationContent> pair in FindAnimations(input, skeleton))
+            // The importer puts the clips on the skeleton's root bone.
+            foreach (KeyValuePair<string, AnimationContent> pair in skeleton.Animations)
             {
                 AnimationClipContent clip = new AnimationClipContent();
                 clip.Name = pair.Key;
@@ -73,12 +76,6 @@ namespace XNAnimation.Pipeline
             modelProcessor.TextureFormat = TextureProcessorOutputFormat.Color;
             result.Model = modelProcessor.Process(input, context);
             return result;
-        }
-
-        // The clips are looked for on the skeleton root first, then on the scene root.
-        private static AnimationContentDictionary FindAnimations(NodeContent input, BoneContent skeleton)
-        {
-            return skeleton.Animations.Count > 0 ? skeleton.Animations : input.Animations;
         }
 
         private static void FlattenTransforms(NodeContent node, BoneContent skeleton)

@@ -7,16 +7,16 @@ namespace XNAnimation
 {
     public class AnimationClip
     {
-        public string Name { get; internal set; }
+        internal string Name;
 
-        public TimeSpan Duration { get; internal set; }
+        internal TimeSpan Duration;
 
         /// <summary>Keyframes of each bone, indexed by skeleton bone and sorted by time; empty
         /// for a bone that keeps its bind pose.</summary>
-        public Keyframe[][] Channels { get; internal set; }
+        internal Keyframe[][] Channels;
     }
 
-    public struct Keyframe
+    internal struct Keyframe
     {
         public TimeSpan Time;
         public Vector3 Scale;

@@ -6,15 +6,15 @@ namespace XNAnimation
 {
     public class SkinnedModelBone
     {
-        public string Name { get; internal set; }
+        internal string Name;
 
         /// <summary>Index of the parent bone, or -1 for the root.</summary>
-        public int ParentIndex { get; internal set; }
+        internal int ParentIndex;
 
         /// <summary>Rest transform relative to the parent bone.</summary>
-        public Matrix BindPose { get; internal set; }
+        internal Matrix BindPose;
 
         /// <summary>Inverse of the bone's rest transform in model space.</summary>
-        public Matrix InverseBindPose { get; internal set; }
+        internal Matrix InverseBindPose;
     }
 }
