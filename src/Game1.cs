@@ -596,16 +596,15 @@ GameCore LocalGameCore = new GameCore();
                     AnimatedModelManager.Draw(graphics.GraphicsDevice, gameTime, GameCore.Camera[GameCore.PlayerList[0].RenderID - 1], 1);
                     // Start the Quadhandler and draw texts.
                     Quadmanger.Draw(GameCore.Camera[GameCore.PlayerList[0].RenderID - 1], graphics.GraphicsDevice, gameTime);
-                    SpriteManager.Draw(1, spriteBatch, 0.5f, 1.0f, 0.5f);
+                    SpriteManager.Draw(1, spriteBatch, 1.0f, 0.5f, 0.5f);
                     ScreenTextManager.Draw(spriteBatch, 1.0f, 0.5f, 1);
 
                     graphics.GraphicsDevice.Viewport = rightViewport;
-                    graphics.GraphicsDevice.Clear(Color.Black);
                     RenderEntity3d_Manager.Draw(graphics.GraphicsDevice, gameTime, GameCore.Camera[GameCore.PlayerList[1].RenderID - 1], 2);
                     AnimatedModelManager.Draw(graphics.GraphicsDevice, gameTime, GameCore.Camera[GameCore.PlayerList[1].RenderID - 1], 2);
 
                     Quadmanger.Draw(GameCore.Camera[GameCore.PlayerList[1].RenderID - 1], graphics.GraphicsDevice, gameTime);
-                    SpriteManager.Draw(2, spriteBatch, 0.5f, 1.0f, 0.5f);
+                    SpriteManager.Draw(2, spriteBatch, 1.0f, 0.5f, 0.5f);
                     ScreenTextManager.Draw(spriteBatch, 1.0f, 0.5f, 2);
                     break;
 
@@ -622,7 +621,6 @@ GameCore LocalGameCore = new GameCore();
                     ScreenTextManager.Draw(spriteBatch, 0.5f, 0.5f, 1);
 
                     graphics.GraphicsDevice.Viewport = ToprightViewport;
-                    graphics.GraphicsDevice.Clear(Color.Black);
                     RenderEntity3d_Manager.Draw(graphics.GraphicsDevice, gameTime, GameCore.Camera[GameCore.PlayerList[1].RenderID - 1], 2);
                     AnimatedModelManager.Draw(graphics.GraphicsDevice, gameTime, GameCore.Camera[GameCore.PlayerList[1].RenderID - 1], 2);
 
@@ -631,12 +629,11 @@ GameCore LocalGameCore = new GameCore();
                     ScreenTextManager.Draw(spriteBatch, 0.5f, 0.5f, 2);
 
                     graphics.GraphicsDevice.Viewport = rightViewport;
-                    graphics.GraphicsDevice.Clear(Color.Black);
                     RenderEntity3d_Manager.Draw(graphics.GraphicsDevice, gameTime, GameCore.Camera[GameCore.PlayerList[2].RenderID - 1], 3);
                     AnimatedModelManager.Draw(graphics.GraphicsDevice, gameTime, GameCore.Camera[GameCore.PlayerList[2].RenderID - 1], 3);
 
                     Quadmanger.Draw(GameCore.Camera[GameCore.PlayerList[2].RenderID - 1], graphics.GraphicsDevice, gameTime);
-                    SpriteManager.Draw(3, spriteBatch, 0.5f, 1.0f, 0.5f);
+                    SpriteManager.Draw(3, spriteBatch, 1.0f, 0.5f, 0.5f);
                     ScreenTextManager.Draw(spriteBatch, 1.0f, 0.5f, 3);
                     break;
                 case 4:
@@ -653,7 +650,6 @@ GameCore LocalGameCore = new GameCore();
                     ScreenTextManager.Draw(spriteBatch, 0.5f, 0.5f, 1);
                     //top right
                     graphics.GraphicsDevice.Viewport = ToprightViewport;
-                    graphics.GraphicsDevice.Clear(Color.Black);
                     RenderEntity3d_Manager.Draw(graphics.GraphicsDevice, gameTime, GameCore.Camera[GameCore.PlayerList[1].RenderID - 1], 2);
                     AnimatedModelManager.Draw(graphics.GraphicsDevice, gameTime, GameCore.Camera[GameCore.PlayerList[1].RenderID - 1], 2);
 
@@ -662,7 +658,6 @@ GameCore LocalGameCore = new GameCore();
                     ScreenTextManager.Draw(spriteBatch, 0.5f, 0.5f, 2);
                     //bottom left
                     graphics.GraphicsDevice.Viewport = BottomleftViewport;
-                    graphics.GraphicsDevice.Clear(Color.Black);
                     RenderEntity3d_Manager.Draw(graphics.GraphicsDevice, gameTime, GameCore.Camera[GameCore.PlayerList[2].RenderID - 1], 3);
                     AnimatedModelManager.Draw(graphics.GraphicsDevice, gameTime, GameCore.Camera[GameCore.PlayerList[2].RenderID - 1], 3);
 
@@ -671,7 +666,6 @@ GameCore LocalGameCore = new GameCore();
                     ScreenTextManager.Draw(spriteBatch, 0.5f, 0.5f, 3);
                     //bottom right
                     graphics.GraphicsDevice.Viewport = BottomrightViewport;
-                    graphics.GraphicsDevice.Clear(Color.Black);
                     RenderEntity3d_Manager.Draw(graphics.GraphicsDevice, gameTime, GameCore.Camera[GameCore.PlayerList[3].RenderID - 1], 4);
                     AnimatedModelManager.Draw(graphics.GraphicsDevice, gameTime, GameCore.Camera[GameCore.PlayerList[3].RenderID - 1], 4);
 

@@ -10,6 +10,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using NightOfDoom2;
 using NightOfDoom2.Gamespace;
+using NightOfDoom2.Menu;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -166,6 +167,7 @@ namespace NightOfDoom2.Tests
 
         public void Dispose()
         {
+            WaitFor(() => (!MenuCore.Loading || Game1.ContentLoaded) && (!GameCore.LoadingExtras || Game1.Loadextras));
             Commands.Add(() => { Game.Exit(); Free = int.MaxValue; });
             GameThread.Join(10000);
         }
