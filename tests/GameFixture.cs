@@ -162,6 +162,7 @@ namespace NightOfDoom2.Tests
                 Game1.CurrentGameState = Game1.GameState.Game;
                 GameCore.NoZombies = false;
             });
+            Frames(1);
             WaitFor(() => Game1.Loadextras);
         }
 
@@ -241,6 +242,10 @@ namespace NightOfDoom2.Tests
                 {
                     int device = game.Get(() => AttachVirtual(1, 6, 15, 0));
                     Pads[i] = game.Get(() => JoystickOpen(device));
+                    // SDL spreads a trigger's whole axis over 0..1, so a released trigger is the
+                    // axis minimum.
+                    Axis(game, (PlayerIndex)i, LeftTrigger, short.MinValue);
+                    Axis(game, (PlayerIndex)i, RightTrigger, short.MinValue);
                 }
             }
             game.WaitFor(() => GamePad.GetState(index).IsConnected, 300);

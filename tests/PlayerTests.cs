@@ -101,7 +101,7 @@ namespace NightOfDoom2.Tests
             G.EachFrame = () => log.Add((GameCore.PlayerList[0].HandgunRounds, Rumble("Player1"), Rumble("Player2")));
             Input.Axis(G, PlayerIndex.One, Input.RightTrigger, 32767);
             G.WaitFor(() => GameCore.PlayerList[0].HandgunRounds < 6, 30);
-            Input.Axis(G, PlayerIndex.One, Input.RightTrigger, 0);
+            Input.Axis(G, PlayerIndex.One, Input.RightTrigger, short.MinValue);
             G.Frames(14);
             G.EachFrame = null;
             var frames = G.Get(() => log.ToArray());
