@@ -41,12 +41,7 @@ namespace NightOfDoom2.Tests
             finally { Xdo($"mouseup {button}"); G.Frames(2); }
         }
 
-        void Hold(Keys key, Func<bool> done)
-        {
-            Input.Key(key, true);
-            try { G.WaitFor(done, 300); }
-            finally { Input.Key(key, false); G.Frames(2); }
-        }
+        void Hold(Keys key, Func<bool> done) => Input.HoldUntil(G, down => Input.Key(key, down), done);
 
         Vector3 Unproject(Vector2 pixel, float depth) =>
             Game1.defaultViewport.Unproject(new Vector3(pixel, depth), P1.Cam.projection, P1.Cam.view, Matrix.Identity);

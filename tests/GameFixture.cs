@@ -3,13 +3,16 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Linq;
 using System.Runtime.InteropServices;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using NightOfDoom2;
 using NightOfDoom2.Gamespace;
+using NightOfDoom2.Graphics;
 using NightOfDoom2.Menu;
 using Xunit;
 
@@ -175,6 +178,26 @@ namespace NightOfDoom2.Tests
     }
 
     /// <summary>
+    /// What the frame has queued for drawing.
+    /// </summary>
+    public static class Queued
+    {
+        public static int SpritesIn(int view, int sprite = -1)
+        {
+            int count = 0;
+            for (int e = 0; e < SpriteManager.RenderList.GetLength(1); e++)
+                if (SpriteManager.RenderList[view - 1, e].Active && (sprite == -1 || SpriteManager.RenderList[view - 1, e].SpriteID == sprite))
+                    count++;
+            return count;
+        }
+
+        public static bool TextShown(string pattern)
+        {
+            return ScreenTextManager.TextList.Any(t => t.Active && Regex.IsMatch(t.TextContent, pattern));
+        }
+    }
+
+    /// <summary>
     /// Keys and virtual pads pushed into SDL, the library MonoGame reads input from.
     /// </summary>
     public static unsafe class Input
@@ -229,6 +252,16 @@ namespace NightOfDoom2.Tests
             game.Frames(frames);
             Key(key, false);
             game.Frames(2);
+        }
+
+        /// <summary>
+        /// Holds a key or button (hold(true)) until the game has done what it should, then lets go.
+        /// </summary>
+        public static void HoldUntil(GameFixture game, Action<bool> hold, Func<bool> done, int maxFrames = 300)
+        {
+            hold(true);
+            try { game.WaitFor(done, maxFrames); }
+            finally { hold(false); game.Frames(2); }
         }
 
         /// <summary>

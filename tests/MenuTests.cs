@@ -20,29 +20,16 @@ namespace NightOfDoom2.Tests
             G = game;
         }
 
-        static bool TextShown(string text)
-        {
-            return ScreenTextManager.TextList.Any(t => t.Active && t.TextContent == text);
-        }
-
-        static bool SpriteShown(int player, int sprite)
-        {
-            for (int e = 0; e < SpriteManager.RenderList.GetLength(1); e++)
-                if (SpriteManager.RenderList[player - 1, e].Active && SpriteManager.RenderList[player - 1, e].SpriteID == sprite)
-                    return true;
-            return false;
-        }
-
         [Fact]
         public void StartShowsTheSplashForTwoHundredFramesThenPlayerSelect()
         {
             G.Do(() => { MenuCore.menustate = 0; MenuCore.Splash = 200; });
             Assert.Equal(new Point(1280, 720), G.Get(() => new Point(G.Game.GraphicsDevice.PresentationParameters.BackBufferWidth, G.Game.GraphicsDevice.PresentationParameters.BackBufferHeight)));
             G.Frames(2);
-            Assert.True(G.Get(() => MenuCore.menustate == 0 && SpriteShown(1, 0)));
+            Assert.True(G.Get(() => MenuCore.menustate == 0 && Queued.SpritesIn(1, 0) > 0));
             G.WaitFor(() => MenuCore.menustate == 1, 260);
             G.Frames(1);
-            Assert.True(G.Get(() => TextShown("Press A to Start") && SpriteShown(1, 4)));
+            Assert.True(G.Get(() => Queued.TextShown("^Press A to Start$") && Queued.SpritesIn(1, 4) > 0));
         }
 
         /// <summary>
@@ -82,7 +69,7 @@ namespace NightOfDoom2.Tests
             G.Frames(3);
             Input.Axis(G, PlayerIndex.One, Input.LeftY, 0);
             Assert.Equal(0, G.Get(() => MenuCore.currentselection));
-            Assert.True(G.Get(() => SpriteShown(1, 36) && !SpriteShown(1, 4)));
+            Assert.True(G.Get(() => Queued.SpritesIn(1, 36) > 0 && Queued.SpritesIn(1, 4) == 0));
         }
 
         [Fact]
@@ -129,7 +116,7 @@ namespace NightOfDoom2.Tests
             Select(1);
             Assert.Equal(6, G.Get(() => MenuCore.menustate));
             G.WaitFor(() => MenuCore.ControlCooldown == 0);
-            Assert.True(G.Get(() => TextShown("Normal") && TextShown("Total Zombies Killed:" + SaveData.ZombiesKilled)));
+            Assert.True(G.Get(() => Queued.TextShown("^Normal$") && Queued.TextShown("^Total Zombies Killed:" + SaveData.ZombiesKilled + "$")));
             foreach (int difficulty in new[] { 3, 1, 2 })
             {
                 Input.Press(G, Keys.Enter);
@@ -139,7 +126,7 @@ namespace NightOfDoom2.Tests
             Input.Press(G, Keys.Down);
             G.WaitFor(() => MenuCore.ControlCooldown == 0);
             Input.Press(G, Keys.Enter);
-            Assert.True(G.Get(() => GameCore.ViewInvert && TextShown("Inverted")));
+            Assert.True(G.Get(() => GameCore.ViewInvert && Queued.TextShown("^Inverted$")));
             G.WaitFor(() => MenuCore.ControlCooldown == 0);
             Input.Press(G, Keys.Escape);
             Assert.Equal(2, G.Get(() => MenuCore.menustate));
@@ -161,7 +148,7 @@ namespace NightOfDoom2.Tests
         public void CreditsOpenFromTheThirdEntryAndBGoesBack()
         {
             Select(2);
-            Assert.True(G.Get(() => MenuCore.menustate == 7 && SpriteShown(1, 35)));
+            Assert.True(G.Get(() => MenuCore.menustate == 7 && Queued.SpritesIn(1, 35) > 0));
             G.WaitFor(() => MenuCore.ControlCooldown == 0);
             Input.PressButton(G, PlayerIndex.One, Input.B);
             Assert.Equal(2, G.Get(() => MenuCore.menustate));
@@ -189,7 +176,7 @@ namespace NightOfDoom2.Tests
         {
             AtMainMenu();
             Input.PressButton(G, PlayerIndex.One, Input.X);
-            Assert.True(G.Get(() => MenuCore.menustate == 2 && Guide.IsTrialMode && SpriteShown(1, 36)));
+            Assert.True(G.Get(() => MenuCore.menustate == 2 && Guide.IsTrialMode && Queued.SpritesIn(1, 36) > 0));
         }
 
         [Fact]

@@ -45,15 +45,6 @@ namespace NightOfDoom2.Tests
             }
         }
 
-        static int SpritesIn(int view, int sprite = -1)
-        {
-            int count = 0;
-            for (int e = 0; e < SpriteManager.RenderList.GetLength(1); e++)
-                if (SpriteManager.RenderList[view - 1, e].Active && (sprite == -1 || SpriteManager.RenderList[view - 1, e].SpriteID == sprite))
-                    count++;
-            return count;
-        }
-
         [Fact]
         public void EachSplitScreenPlayerHasItsOwnCameraHudAndPartOfTheScreen()
         {
@@ -70,8 +61,8 @@ namespace NightOfDoom2.Tests
                     G.Frames(2);
                     Assert.Equal(n, G.Get(() => GameCore.PlayerList.Where(p => GameCore.Camera[p.RenderID - 1] == p.Cam).Select(p => p.Cam).Distinct().Count()));
                     Assert.Equal(n, G.Get(() => GameCore.PlayerList.Select(p => p.Cam.CameraPosition).Distinct().Count()));
-                    Assert.Equal(Enumerable.Range(1, 4).Select(v => v <= n ? 1 : 0), G.Get(() => Enumerable.Range(1, 4).Select(v => SpritesIn(v, 11)).ToArray()));
-                    Assert.Equal(0, G.Get(() => Enumerable.Range(n + 1, 4 - n).Sum(v => SpritesIn(v))));
+                    Assert.Equal(Enumerable.Range(1, 4).Select(v => v <= n ? 1 : 0), G.Get(() => Enumerable.Range(1, 4).Select(v => Queued.SpritesIn(v, 11)).ToArray()));
+                    Assert.Equal(0, G.Get(() => Enumerable.Range(n + 1, 4 - n).Sum(v => Queued.SpritesIn(v))));
                     Assert.Equal(Enumerable.Range(1, n).Select(v => ((100 + v).ToString(), v)),
                         G.Get(() => ScreenTextManager.TextList.Where(t => t.Active && t.player != 0).Select(t => (t.TextContent, t.player)).OrderBy(t => t.player).ToArray()));
                     G.Do(() => screen.Take = true);

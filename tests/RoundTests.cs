@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using System.Text.RegularExpressions;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using NightOfDoom2.Gamespace;
@@ -45,13 +44,9 @@ namespace NightOfDoom2.Tests
             return z;
         }
 
-        static bool TextShown(string pattern) => ScreenTextManager.TextList.Any(t => t.Active && Regex.IsMatch(t.TextContent, pattern));
-
         void Trigger(int axis, bool held) => Input.Axis(G, PlayerIndex.One, axis, held ? short.MaxValue : short.MinValue);
 
-        // Holds a key or button until the game reacts: SDL is polled once per tick, so a press held
-        // for a fixed count of updates can fall between two polls when the game catches up.
-        void Until(Action<bool> hold, Func<bool> done) { hold(true); G.WaitFor(done, 120); hold(false); G.Frames(2); }
+        void Until(Action<bool> hold, Func<bool> done) => Input.HoldUntil(G, hold, done, 120);
 
         [Fact]
         public void PadFiresSixRoundsAndReloadsSwitchesWeaponsWithAmmoThrowsAGrenadeAndWWalksIntoAnItem()
@@ -112,7 +107,7 @@ namespace NightOfDoom2.Tests
             });
             G.WaitFor(() => GameCore.ZombieList.Count > 0, 300);
             Zombie first = G.Get(() => GameCore.ZombieList[0]);
-            Assert.True(G.Get(() => TextShown(@"^9:\d\d$") && NavGrid.WaypointList.Any(w => w.Position == first.PosStart)));
+            Assert.True(G.Get(() => Queued.TextShown(@"^9:\d\d$") && NavGrid.WaypointList.Any(w => w.Position == first.PosStart)));
             float distance = G.Get(() => Vector3.Distance(first.Position, P1.Position));
             G.WaitFor(() => P1.Health < 100, 3600);
             Assert.True(G.Get(() => Vector3.Distance(first.Position, P1.Position)) < distance - 50);
@@ -130,7 +125,7 @@ namespace NightOfDoom2.Tests
             G.Frames(10);
             (TimeSpan start, TimeSpan left) = G.Get(() => (GameCore.GameStart, GameCore.TimeLeft));
             Until(down => Input.Key(Keys.Escape, down), () => GameCore.Paused);
-            Assert.True(G.Get(() => TextShown("^Paused$")));
+            Assert.True(G.Get(() => Queued.TextShown("^Paused$")));
 
             bool Accepted() => P1.ControlCooldown > 0;
             void Choose(Keys key, Func<bool> done) { Until(down => Input.Key(key, down), done); G.WaitFor(() => P1.ControlCooldown == 0 || !GameCore.Paused, 60); }
