@@ -46,7 +46,7 @@ GameCore LocalGameCore = new GameCore();
         Viewport BottomleftViewport;
         Viewport BottomrightViewport;
 
-        Matrix projectionMatrix;
+        public static Matrix projectionMatrix;
         Matrix halfprojectionMatrix;
 
         public Game1()

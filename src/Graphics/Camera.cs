@@ -2,7 +2,8 @@
  * One player's view: CreateLookAt sets the view matrix from a position and a target, and with it
  * the camera's position, its forward and right vectors and its frustum. CameraUp is the up
  * direction the view is built around; it stays world up unless a caller sets another (the
- * waypoint editor looks straight down with (0, 0, -1)).
+ * waypoint editor looks straight down with (0, 0, -1)). The projection is the one Game1.SetupViews
+ * builds.
  */
 using Microsoft.Xna.Framework;
 
@@ -16,7 +17,7 @@ namespace NightOfDoom2.Graphics
         public Vector3 CameraRight = Vector3.Right;
         public Vector3 CameraUp = Vector3.Up;
         public Matrix view = Matrix.Identity;
-        public Matrix projection = Matrix.CreatePerspectiveFieldOfView(MathHelper.PiOver4, (4.0f / 3.0f), 1.0f, 10000.0f);
+        public Matrix projection = Game1.projectionMatrix;
         public BoundingFrustum Frustum;
 
         public Camera()
