@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
@@ -56,12 +57,12 @@ namespace NightOfDoom2.Tests
         {
             var lists = (Level.ModelList, NavGrid.WaypointList);
             string old = Environment.CurrentDirectory;
-            Environment.CurrentDirectory = Directory.CreateTempSubdirectory("nod2-editor").FullName;
+            string dir = Directory.CreateTempSubdirectory("nod2-editor").FullName;
+            Environment.CurrentDirectory = dir;
             Level.ModelList = new List<StaticModel>();
             NavGrid.WaypointList = new List<Waypoint>();
             return () =>
             {
-                string dir = Environment.CurrentDirectory;
                 Environment.CurrentDirectory = old;
                 Directory.Delete(dir, true);
                 (Level.ModelList, NavGrid.WaypointList) = lists;
@@ -108,6 +109,11 @@ namespace NightOfDoom2.Tests
         }
 
         static StaticModel M0 => Level.ModelList[0];
+
+        /// <summary>
+        /// The game's project folder, where `dotnet run --project src` runs it (RunWorkingDirectory).
+        /// </summary>
+        static string Shipped([CallerFilePath] string here = "") => Path.Combine(Path.GetDirectoryName(here), "..", "src");
 
         [Fact]
         public void LevelEditorPlacesAModelThenSelectsMovesTurnsScalesUnsolidsAndDeletesIt()
@@ -156,11 +162,13 @@ namespace NightOfDoom2.Tests
                 Hold(Keys.C, () => !Level.Collisions);
                 Hold(Keys.F1, () => File.Exists("Level.txt"));
                 Assert.StartsWith("98|", File.ReadAllLines("Level.txt").Single());
-                File.WriteAllText("NavGrid.txt", "0|2500|0|\n");
-                Hold(Keys.F2, () => Level.ModelList.Count == 2);
-                var loaded = G.Get(() => (Level.ModelList[1].ModelID, Level.ModelList[1].Position, NavGrid.WaypointList.Count));
-                Assert.Equal((98, 1), (loaded.ModelID, loaded.Count));
-                Near(brick.Position, loaded.Position);
+                // F2 reads the files that ship where the start command runs the game.
+                Environment.CurrentDirectory = Shipped();
+                Hold(Keys.F2, () => Level.ModelList.Count == 6);
+                var loaded = G.Get(() => (Level.ModelList.Select(m => m.ModelID).ToArray(), Level.ModelList[1].Position, NavGrid.WaypointList.Count));
+                Assert.Equal(new[] { 98, 18, 29, 35, 52, 48 }, loaded.Item1);
+                Assert.Equal(49, loaded.Count);
+                Near(new Vector3(300, 0, 200), loaded.Position);
             });
         }
 
