@@ -25,6 +25,7 @@ namespace NightOfDoom2
             {
                 if (Dump[i].State == SoundState.Stopped)
                 {
+                    Dump[i].Dispose();
                     Dump.RemoveAt(i);
                     i--;
                 }
@@ -34,7 +35,12 @@ namespace NightOfDoom2
             {
                 if (!DumpClear && Dump.Count > 0)
                 {
-                    //clear our dumplist to allow media player to work...
+                    //stop and clear our dumplist to allow media player to work...
+                    foreach (SoundEffectInstance Inst in Dump)
+                    {
+                        Inst.Stop();
+                        Inst.Dispose();
+                    }
                     Dump.Clear();
                     DumpClear = true;
                 }

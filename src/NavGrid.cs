@@ -102,11 +102,21 @@ namespace NightOfDoom2
         }
 
         /// <summary>
-        /// Links store indices, so removal shifts the index of every later waypoint down by one.
+        /// Links store indices, so removal drops the links to the waypoint and shifts every link
+        /// to a later waypoint down by one.
         /// </summary>
         public static void RemoveWaypoint(int Waypoint)
         {
            WaypointList.RemoveAt(Waypoint);
+           foreach (Waypoint Way in WaypointList)
+           {
+               Way.Links.RemoveAll(Link => Link == Waypoint);
+               for (int i = 0; i < Way.Links.Count; i++)
+               {
+                   if (Way.Links[i] > Waypoint)
+                       Way.Links[i]--;
+               }
+           }
         }
 
         public static void LinkWaypoints(int WaypointA, int WaypointB)
@@ -179,10 +189,10 @@ namespace NightOfDoom2
             FileStream Stream = new FileStream("NavGrid.txt", FileMode.Open);
             StreamReader Reader;
             Reader = new StreamReader(Stream);
-            // Each line reads "X|Y|Z|link|...|", and the do-while reads a line before checking
-            // EndOfStream, so the file needs at least one line. For example, "1250|-300|4025|2|5|"
-            // splits into six fields, giving position (12.5, -3, 40.25) and links 2 and 5.
-            do
+            // Each line reads "X|Y|Z|link|...|", and an empty file adds no waypoint. For example,
+            // "1250|-300|4025|2|5|" splits into six fields, giving position (12.5, -3, 40.25) and
+            // links 2 and 5.
+            while (!Reader.EndOfStream)
             {
                 string ConfigFile = Reader.ReadLine();
 
@@ -205,7 +215,6 @@ namespace NightOfDoom2
 
                 WaypointList.Add(TempWay);
             }
-            while (!Reader.EndOfStream);
             Stream.Close();
         }
 

@@ -203,6 +203,10 @@ namespace NightOfDoom2.Tests
                 Near(wayA, loaded[0].Position);
                 Near(wayB, loaded[1].Position);
                 Assert.Equal(("1", "0"), (loaded[0].Item2, loaded[1].Item2));
+                // Deleting the first waypoint drops the links to it and moves the later ones down.
+                Click(b, 3, () => P1.SelectedWaypoint == 0);
+                Hold(Keys.Delete, () => NavGrid.WaypointList.Count == 2);
+                Assert.Equal(new[] { "0", "" }, G.Get(() => NavGrid.WaypointList.Select(w => string.Join(",", w.Links)).ToArray()));
             });
         }
 

@@ -165,7 +165,7 @@ namespace NightOfDoom2.Tests
         }
 
         [Fact]
-        public void InitGivesPadOneWhenNoPadsSizesTheGibPoolByThePlayersOnEntryAndNumbersPlayersByPadAndPosition()
+        public void InitGivesPadOneWhenNoPadsSizesTheGibPoolByItsPadsAndNumbersPlayersByPadAndPosition()
         {
             G.Do(() =>
             {
@@ -174,10 +174,10 @@ namespace NightOfDoom2.Tests
                 List<PlayerIndex> none = new List<PlayerIndex>();
                 GameCore.Init(none);
                 Assert.Equal(new[] { PlayerIndex.One }, none);
-                Assert.Equal((50, 50, 1), (GameCore.GibCount, GameCore.GibList.Length, Game1.ActivePlayers));
+                Assert.Equal((100, 100, 1), (GameCore.GibCount, GameCore.GibList.Length, Game1.ActivePlayers));
 
                 GameCore.Init(new List<PlayerIndex> { PlayerIndex.Three, PlayerIndex.One });
-                Assert.Equal((100, 2), (GameCore.GibCount, Game1.ActivePlayers));
+                Assert.Equal((50, 2), (GameCore.GibCount, Game1.ActivePlayers));
                 Assert.Equal(new[] { 1, 2, 3, 4 }, GameCore.Camera.Select(c => c.playernumber));
                 Assert.Equal(new[] { (3, 1, PlayerIndex.Three), (1, 2, PlayerIndex.One) }, GameCore.PlayerList.Select(p => (p.PlayerNumber, p.RenderID, p.MyIndex)));
                 Assert.Equal(GameCore.Camera.Take(2), GameCore.PlayerList.Select(p => p.Cam));
@@ -279,7 +279,7 @@ namespace NightOfDoom2.Tests
         }
 
         [Fact]
-        public void ZombieTargetsTheLivingAttacksAfterAWindupScarecrowHitsTripleWithKnockbackAndDeathScoresTheLastHitter()
+        public void ZombieTargetsTheLivingAttacksAfterAWindupScarecrowHitsTripleWithKnockbackAndDeathFreesItsWaypointAndScoresTheLastHitter()
         {
             Round(PlayerIndex.Two, PlayerIndex.One);
             G.Do(() =>
@@ -316,8 +316,11 @@ namespace NightOfDoom2.Tests
                 GameCore.DropChance = 100;
                 Zombie dead = Spawned(new Vector3(700, 25, 0), 0);
                 dead.LastHit = 1;
+                NavGrid.WaypointList.ForEach(w => w.Mutex = false);
+                dead.WaypointTarget = NavGrid.MoveTowards(0, Vector3.Zero);
+                Assert.True(NavGrid.WaypointList[dead.WaypointTarget].Mutex);
                 dead.Update(time);
-                Assert.False(dead.Active);
+                Assert.False(dead.Active || NavGrid.WaypointList[dead.WaypointTarget].Mutex);
                 Assert.Equal(new[] { 0, 1 }, GameCore.PlayerList.Select(p => p.Score));
                 Assert.Single(GameCore.ItemList);
             });

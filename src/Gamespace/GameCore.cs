@@ -156,10 +156,9 @@ namespace NightOfDoom2.Gamespace
             NadeList.Clear();
             ItemList.Clear(); 
             Camera.Clear();
-            // Uses Game1.ActivePlayers as it stands on entry, since it is reassigned from
-            // PlayerIndexs further down. With 2 players the pool holds 100 / 2 = 50 gibs, and with
-            // 4 it holds 25.
-            GibCount = (int)100 / Game1.ActivePlayers;
+            // Uses the number of pads in the round (none gives pad One further down). With 2 players
+            // the pool holds 100 / 2 = 50 gibs, and with 4 it holds 25.
+            GibCount = (int)100 / Math.Max(PlayerIndexs.Count, 1);
             GibList = new Gib[GibCount];
             // Every slot gets an inactive Gib so that Gib and Update can test Active without null
             // checks.

@@ -41,15 +41,14 @@ namespace NightOfDoom2.Gamespace
             Velocity = (Forward * 2.5f) + new Vector3(0,0.3f,0);
 
             // Each delta lies in (-1, 1]. The checks below keep only the largest and zero the
-            // rest. If the largest is negative, say X = -0.2, Y = -0.5, Z = -0.8, the later checks
-            // see the zeroed values as larger and clear all three, so there is no spin.
+            // rest, so the piece spins about one axis.
             XDelta = 1f-(float)(TempRand.NextDouble()*2);
             YDelta = 1f-(float)(TempRand.NextDouble()*2);
             ZDelta = 1f-(float)(TempRand.NextDouble()*2);
 
             if (XDelta >= YDelta && XDelta >=ZDelta) {YDelta = 0; ZDelta = 0;}
-            if (YDelta >= XDelta && YDelta >=ZDelta) {XDelta = 0; ZDelta = 0;}
-            if (ZDelta >= XDelta && ZDelta >=YDelta) {XDelta = 0; YDelta = 0;}
+            else if (YDelta >= XDelta && YDelta >=ZDelta) {XDelta = 0; ZDelta = 0;}
+            else if (ZDelta >= XDelta && ZDelta >=YDelta) {XDelta = 0; YDelta = 0;}
             
             ModelId = ModelID;
         }

@@ -48,12 +48,12 @@ namespace NightOfDoom2.Gamespace
                 YDelta = 0;
                 ZDelta = 0;
             }
-            if (YDelta >= XDelta && YDelta >= ZDelta)
+            else if (YDelta >= XDelta && YDelta >= ZDelta)
             {
                 XDelta = 0;
                 ZDelta = 0;
             }
-            if (ZDelta >= XDelta && ZDelta >= YDelta)
+            else if (ZDelta >= XDelta && ZDelta >= YDelta)
             {
                 XDelta = 0;
                 YDelta = 0;
@@ -67,6 +67,10 @@ namespace NightOfDoom2.Gamespace
                 //Move
                 Sphere.Center += Velocity;
                 Velocity.Y -= .04f;
+                if (Sphere.Center.Y < -100)
+                {
+                    Active = false;
+                }
                 //Turn
                 XRot += (XDelta / 10);
                 YRot += (YDelta / 10);

@@ -76,7 +76,7 @@ namespace NightOfDoom2.Gamespace
             System.IO.FileStream loadfs = new System.IO.FileStream("Level.txt", System.IO.FileMode.Open);
             System.IO.StreamReader readfs = new System.IO.StreamReader(loadfs);
             string[] StringList;
-            do
+            while (!readfs.EndOfStream)
             {
                 string leveldata = readfs.ReadLine();
                 StringList = leveldata.Split('|');
@@ -116,7 +116,6 @@ namespace NightOfDoom2.Gamespace
                 
                 ModelList.Add(TempModel);
             }
-            while (!readfs.EndOfStream);
             loadfs.Close();
             AddedLevelDraw = false;
             NavGrid.LoadNavGrid();

@@ -774,7 +774,7 @@ namespace NightOfDoom2.Gamespace
                         Level.GetIntersectingPolyUnits(Raynie, 100000) != Vector3.Zero)
                     {
                         Level.AddModel(15 + PlaceItemId,
-                                       Level.GetIntersectingPolyUnits(Raynie, 10000) + new Vector3(0, 8f, 0));
+                                       Level.GetIntersectingPolyUnits(Raynie, 100000) + new Vector3(0, 8f, 0));
                         WeaponChange = Time.TotalGameTime + TimeSpan.FromMilliseconds(200);
                     }
                     if (SelectItem == true)
@@ -783,9 +783,10 @@ namespace NightOfDoom2.Gamespace
                         SelectedItem = Item;
                         SelectItem = false;
                     }
-                    if (BoundingBoxMode == true)
+                    if (BoundingBoxMode == true &&
+                        Level.GetIntersectingPolyUnits(Raynie, 100000) != Vector3.Zero)
                     {
-                        Level.AddModel(98, Level.GetIntersectingPolyUnits(Raynie, 10000) + new Vector3(0, 8f, 0));
+                        Level.AddModel(98, Level.GetIntersectingPolyUnits(Raynie, 100000) + new Vector3(0, 8f, 0));
                         WeaponChange = Time.TotalGameTime + TimeSpan.FromMilliseconds(200);
                     }
                 }

@@ -5,7 +5,7 @@
  * attack windup and finally moves. Movement has two phases: when MoveBlend passes 1, a
  * collision-resolved step sets PosStart and TargetPos, and later Updates interpolate Position
  * between them. Waypoints claimed through their Mutex flag are released on switching to direct
- * chase or in NadeGib, and the drawn model is repositioned every Update.
+ * chase, in NadeGib or at death, and the drawn model is repositioned every Update.
  */
 using System;
 using Microsoft.Xna.Framework;
@@ -185,10 +185,14 @@ namespace NightOfDoom2.Gamespace
         {
             if (Active)
             {
-                // Clearing Active makes this death path run exactly once: the model is removed, an
-                // item is dropped and score goes to the last hitter.
+                // Clearing Active makes this death path run exactly once: the claimed waypoint is
+                // released, the model is removed, an item is dropped and score goes to the last
+                // hitter.
                 if (Health < 1)
                 {
+                    if (WaypointTarget != -1)
+                        NavGrid.WaypointList[WaypointTarget].Mutex = false;
+
                     AnimatedModelManager.DestroyModel(ModelID);
 
                     GameCore.DropItem(Position);

@@ -72,7 +72,7 @@ namespace NightOfDoom2.Graphics
                         else
                         {
                             Effect.EnabledLights = XNAnimation.Effects.EnabledLights.One;
-                            Effect.PointLights[0].Color = new Vector3(0.2f, 0.2f, 0.3f);
+                            Effect.PointLights[0].Color = Vector3.Zero;
                             Effect.PointLights[0].Position = new Vector3(100f);
                             Effect.Material.EmissiveColor = new Vector3(0.2f, 0.2f, 0.3f);
                         }

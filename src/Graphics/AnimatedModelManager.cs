@@ -89,7 +89,7 @@ namespace NightOfDoom2.Graphics
 
             // copy the model's bone transforms:
             ModelList[index].absoluteBoneTransforms = new Matrix[ModelList[index].skinnedModel.Model.Bones.Count];
-            ModelList[index].skinnedModel.Model.CopyBoneTransformsTo(ModelList[index].absoluteBoneTransforms);
+            ModelList[index].skinnedModel.Model.CopyAbsoluteBoneTransformsTo(ModelList[index].absoluteBoneTransforms);
 
             NightOfDoom2.Menu.MenuCore.Loadingticker += 6;
         }

@@ -245,9 +245,10 @@ namespace NightOfDoom2.Menu
                 t.Start();
                 ControlCooldown = 20;
                 menustate++;
+                return;
             }
 			// Edit mode skips joining and starts loading with one active player.
-			else if (Edit) { Game1.ActivePlayers = 1; Thread t = new Thread(Game1.LoadModels); Loading = true; menustate = 3; t.Start(); ControlCooldown = 20; menustate++; return; }
+			if (Edit) { Game1.ActivePlayers = 1; Thread t = new Thread(Game1.LoadModels); Loading = true; menustate = 3; t.Start(); ControlCooldown = 20; menustate++; return; }
 			if (ControlCooldown > 0) { ControlCooldown--; }
 			SpriteManager.RenderSprite(1, 33, Vector2.Zero);
 			if (Keyboard.GetState().IsKeyDown(Keys.Enter) || GamePad.GetState(ControllingPlayer).Buttons.Start == ButtonState.Pressed)
