@@ -99,7 +99,6 @@ namespace NightOfDoom2.Tests
             Assert.Equal(2, G.Get(() => Game1.ActivePlayers));
             Assert.Equal(new[] { 1, 3 }, G.Get(() => Gamespace.GameCore.PlayerList.Select(p => p.PlayerNumber).ToArray()));
             G.Frames(120);
-            System.Diagnostics.Process.Start("import", "-window root /tmp/round2.png").WaitForExit();
         }
 
         void Select(int entry)
