@@ -82,9 +82,9 @@ namespace NightOfDoom2.Gamespace
         //Hud
         public Vector2 HudCrosshair = new Vector2(608, 328);
         public Vector2 Score1 = new Vector2(440, 618);
-        public Vector2 Score2 = new Vector2(345, 614);
+        public Vector2 ScoreHead2 = new Vector2(345, 614);
         public Vector2 ScoreHead1 = new Vector2(375, 614);
-        public Vector2 ScoreHead2 = new Vector2(400, 590);
+        public Vector2 Score2 = new Vector2(400, 590);
         public Vector2 Background = new Vector2(118, 627);
 
         //Pause
@@ -114,7 +114,7 @@ namespace NightOfDoom2.Gamespace
                     break;
             }
             
-            HandgunRounds = 6;
+            HandgunRounds = HandgunCapacity;
             ShotgunRounds = 0;
             MachinegunRounds = 0;
             ShotgunAmmo = 0;
@@ -216,7 +216,7 @@ namespace NightOfDoom2.Gamespace
                         {
                             if (MachinegunAmmo < 400 && GameCore.ItemList[i].Id == ItemId.MachineGunAmmo ||
                                 GrenadeCount < 5 && GameCore.ItemList[i].Id == ItemId.NadeAmmo ||
-                                Health < 100 && (int)GameCore.ItemList[i].Id == (int)ItemId.MedKit ||
+                                Health < 100 && GameCore.ItemList[i].Id == ItemId.MedKit ||
                                 ShotgunAmmo < 20 && GameCore.ItemList[i].Id == ItemId.ShotgunAmmo)
                             {
                                 PickupItem(GameCore.ItemList[i].Id);
@@ -684,20 +684,20 @@ namespace NightOfDoom2.Gamespace
                     }
                     else
                     {
-                        float MyPosInRadians = (XPos - Mouse.GetState().X);
-                        float MyOtherPositionintRadians = (YPos - Mouse.GetState().Y);
-                        MyPosInRadians /= 200;
-                        MyOtherPositionintRadians /= 200;
-                        MyPosInRadians *= ViewSensitivity;
+                        float YawInRadians = (XPos - Mouse.GetState().X);
+                        float PitchInRadians = (YPos - Mouse.GetState().Y);
+                        YawInRadians /= 200;
+                        PitchInRadians /= 200;
+                        YawInRadians *= ViewSensitivity;
 
-                        Forward = Vector3.Transform(Forward, Matrix.CreateRotationY(MyPosInRadians));
+                        Forward = Vector3.Transform(Forward, Matrix.CreateRotationY(YawInRadians));
                         if (ViewInvert)
                         {
-                            Forward.Y -= MyOtherPositionintRadians;
+                            Forward.Y -= PitchInRadians;
                         }
                         else
                         {
-                            Forward.Y += MyOtherPositionintRadians;
+                            Forward.Y += PitchInRadians;
                         }
                         Mouse.SetPosition(500, 500);
                         XPos = Mouse.GetState().X;
@@ -779,8 +779,7 @@ namespace NightOfDoom2.Gamespace
                     }
                     if (SelectItem == true)
                     {
-                        int Item = Level.SelectItem(Raynie, 100000);
-                        SelectedItem = Item;
+                        SelectedItem = Level.SelectItem(Raynie, 100000);
                         SelectItem = false;
                     }
                     if (BoundingBoxMode == true &&
@@ -953,17 +952,17 @@ namespace NightOfDoom2.Gamespace
 
         public void RenderWeapon(GameTime Time)
         {
-            Vector3 PartOfTheFUNFACTORY = Forward;
-            PartOfTheFUNFACTORY.Y = 0;
-            AnimatedModelManager.UpdateModel(ModelID, Position + new Vector3(0f, -25f, 0), PartOfTheFUNFACTORY);
+            Vector3 FlatForward = Forward;
+            FlatForward.Y = 0;
+            AnimatedModelManager.UpdateModel(ModelID, Position + new Vector3(0f, -25f, 0), FlatForward);
             Matrix view;
             Vector3 Translate;
             switch (CurrentWeapon)
             {
                 case Weapon.Handgun:
 
-                    view = Matrix.CreateBillboard(Collision.Center, Collision.Center + (PartOfTheFUNFACTORY * 50),
-                        Vector3.Up, PartOfTheFUNFACTORY);
+                    view = Matrix.CreateBillboard(Collision.Center, Collision.Center + (FlatForward * 50),
+                        Vector3.Up, FlatForward);
 
                     view.Translation = Zero;
 
@@ -971,7 +970,7 @@ namespace NightOfDoom2.Gamespace
                     Translate = HandGunBone.Translation;
                     Translate = Vector3.Transform(Translate, view);
                     Vector3 where = Position + Translate * 1.4f + (Cam.CameraRight * 2.7f) -
-                        (PartOfTheFUNFACTORY);
+                        (FlatForward);
                     where.Y = Position.Y - Translate.Y - 4.5f;
                     RenderEntity3d_Manager.RenderCullresistPlayerModel(8, where, view, RenderID, true);
                     if (Reload > Time.TotalGameTime)
@@ -994,8 +993,8 @@ namespace NightOfDoom2.Gamespace
                     }
                     break;
                 case Weapon.Shotgun:
-                    view = Matrix.CreateBillboard(Collision.Center, Collision.Center + (PartOfTheFUNFACTORY * 50), 
-                        Vector3.Up, PartOfTheFUNFACTORY);
+                    view = Matrix.CreateBillboard(Collision.Center, Collision.Center + (FlatForward * 50), 
+                        Vector3.Up, FlatForward);
 
                     view.Translation = Zero;
 
@@ -1003,7 +1002,7 @@ namespace NightOfDoom2.Gamespace
                     Translate = ShotGunBone.Translation;
                     Translate = Vector3.Transform(Translate, view);
                     Vector3 where2 = Position + Translate * 1.4f + (Cam.CameraRight * 2.3f) -
-                        (PartOfTheFUNFACTORY * 6.5f) - (Cam.CameraUp * 4f);
+                        (FlatForward * 6.5f) - (Cam.CameraUp * 4f);
                     where2.Y = Position.Y - Translate.Y - 7f;
                     RenderEntity3d_Manager.RenderCullresistPlayerModel(7, where2, view, RenderID, true);
 
@@ -1027,8 +1026,8 @@ namespace NightOfDoom2.Gamespace
                     }
                     break;
                 case Weapon.Machinegun:
-                    view = Matrix.CreateBillboard(Collision.Center, Collision.Center + (PartOfTheFUNFACTORY * 50), 
-                        Vector3.Up, PartOfTheFUNFACTORY);
+                    view = Matrix.CreateBillboard(Collision.Center, Collision.Center + (FlatForward * 50), 
+                        Vector3.Up, FlatForward);
 
                     view.Translation = Zero;
 
@@ -1036,7 +1035,7 @@ namespace NightOfDoom2.Gamespace
                     Translate = MGunBone.Translation;
                     Translate = Vector3.Transform(Translate, view);
                     Vector3 where3 = Position + (Translate) * 1.4f + (Cam.CameraRight) * 2.7f -
-                       (PartOfTheFUNFACTORY * 3.5f);
+                       (FlatForward * 3.5f);
                     where3.Y = Position.Y - Translate.Y - 9f;
                     RenderEntity3d_Manager.RenderCullresistPlayerModel(9, where3, view, RenderID, true);
                     if (Reload > Time.TotalGameTime)
@@ -1074,8 +1073,8 @@ namespace NightOfDoom2.Gamespace
                 }
                 else
                 {
-                    SpriteManager.RenderSprite(RenderID, 5, Score2);
-                    ScreenTextManager.RenderText(Score.ToString(), ScoreHead2, Color.White, RenderID);
+                    SpriteManager.RenderSprite(RenderID, 5, ScoreHead2);
+                    ScreenTextManager.RenderText(Score.ToString(), Score2, Color.White, RenderID);
                 }
                 for (int z = 0; z < GrenadeCount; z++)
                 {
