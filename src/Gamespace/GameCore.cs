@@ -158,7 +158,7 @@ namespace NightOfDoom2.Gamespace
             Camera.Clear();
             // Uses the number of pads in the round (none gives pad One further down). With 2 players
             // the pool holds 100 / 2 = 50 gibs, and with 4 it holds 25.
-            GibCount = (int)100 / Math.Max(PlayerIndexs.Count, 1);
+            GibCount = 100 / Math.Max(PlayerIndexs.Count, 1);
             GibList = new Gib[GibCount];
             // Every slot gets an inactive Gib so that Gib and Update can test Active without null
             // checks.
@@ -295,7 +295,7 @@ namespace NightOfDoom2.Gamespace
             }
             // Seconds is the 0 to 59 component and is padded to two digits, so 4 minutes 7 seconds
             // shows as 4:07.
-            string TimeLeftDisplay = ((int)TimeLeft.Seconds).ToString();
+            string TimeLeftDisplay = TimeLeft.Seconds.ToString();
             if (TimeLeftDisplay.Length < 2)
             {
                 TimeLeftDisplay = "0" + TimeLeftDisplay;
@@ -306,11 +306,11 @@ namespace NightOfDoom2.Gamespace
                 // players and 490 with four.
                 if (Game1.ActivePlayers > 1)
                 {
-                    Graphics.ScreenTextManager.RenderText(((int)TimeLeft.Minutes).ToString() + ":" + TimeLeftDisplay, new Vector2(960f, 530 - Game1.ActivePlayers * 10), Color.White);
+                    Graphics.ScreenTextManager.RenderText(TimeLeft.Minutes.ToString() + ":" + TimeLeftDisplay, new Vector2(960f, 530 - Game1.ActivePlayers * 10), Color.White);
                 }
                 else
                 {
-                    Graphics.ScreenTextManager.RenderText(((int)TimeLeft.Minutes).ToString() + ":" + TimeLeftDisplay, new Vector2(960f, 570), Color.White);
+                    Graphics.ScreenTextManager.RenderText(TimeLeft.Minutes.ToString() + ":" + TimeLeftDisplay, new Vector2(960f, 570), Color.White);
                 }
             }
 
@@ -348,16 +348,16 @@ namespace NightOfDoom2.Gamespace
 
             // Stays true only when no player has health above zero, which starts the defeat
             // countdown. Every player is still updated in this loop.
-            bool ShouldRespawn = true;
+            bool AllPlayersDead = true;
             for (int i = 0; i < GameCore.PlayerList.Count; i++)
             {
                 if (GameCore.PlayerList[i].Health > 0)
                 {
-                    ShouldRespawn = false;                
+                    AllPlayersDead = false;                
                 }
                 GameCore.PlayerList[i].Update(Time);
             }
-            if (ShouldRespawn)
+            if (AllPlayersDead)
             {
                 // The first frame of defeat schedules the return to the menu three seconds ahead,
                 // and later frames keep that time.
@@ -518,7 +518,6 @@ namespace NightOfDoom2.Gamespace
                 {
                     ScareCooldown = Elapsed + TimeSpan.FromMinutes(3d);
                     Zombie Z = new Zombie();
-                    Random Rand = new Random();
                     Vector3 VoidPos = new Vector3(0f, 10f, 0f);
                     Ray ray = new Ray(VoidPos, Vector3.Down);
                     Vector3 P = Level.GetIntersectingPolyUnits(ray, 10000f) + new Vector3(0f, 50f, 0f);
@@ -618,7 +617,7 @@ namespace NightOfDoom2.Gamespace
         /// </summary>
         public static void FireBullet(Vector3 Position, Vector3 Target, Graphics.Camera Cam, int damage, int Owner)
         {
-            Graphics.ParticleManger.TestLaser1(Position, Target);
+            Graphics.ParticleManger.BulletLaser(Position, Target);
             Vector3 Direction = Target - Position;
             Direction.Normalize();
             Ray Bullet = new Ray(Position, Direction);
@@ -709,7 +708,7 @@ namespace NightOfDoom2.Gamespace
         /// Spawns end - start gibs with model IDs from start up to end - 1, spread the same way as
         /// in GibScarecrow. An end at or below start spawns none.
         /// </summary>
-        public static void TestGib(int start, int end, Vector3 Position, Vector3 Forward)
+        public static void GibRange(int start, int end, Vector3 Position, Vector3 Forward)
         {
             Graphics.ParticleManger.BloodParticleEffect(Position);
             Random random = new Random((int)Position.X);

@@ -152,22 +152,22 @@ namespace NightOfDoom2.Gamespace
                 switch (Zombieid)
                 {
                     case 4:
-                        GameCore.TestGib(92 + Offset, 104 + Offset, Position, Dir);
+                        GameCore.GibRange(92 + Offset, 104 + Offset, Position, Dir);
                         break;
                     case 9:
-                        GameCore.TestGib(121 + Offset, 134 + Offset, Position, Dir);
+                        GameCore.GibRange(121 + Offset, 134 + Offset, Position, Dir);
                         break;
                     case 14:
-                        GameCore.TestGib(135 + Offset, 146 + Offset, Position, Dir);
+                        GameCore.GibRange(135 + Offset, 146 + Offset, Position, Dir);
                         break;
                     case 19:
-                        GameCore.TestGib(147 + Offset, 159 + Offset, Position, Dir);
+                        GameCore.GibRange(147 + Offset, 159 + Offset, Position, Dir);
                         break;
                     case 24:
-                        GameCore.TestGib(160 + Offset, 172 + Offset, Position, Dir);
+                        GameCore.GibRange(160 + Offset, 172 + Offset, Position, Dir);
                         break;
                     case 29:
-                        GameCore.TestGib(173 + Offset, 181 + Offset, Position, Dir);
+                        GameCore.GibRange(173 + Offset, 181 + Offset, Position, Dir);
                         break;
                 }
             }
@@ -369,9 +369,6 @@ namespace NightOfDoom2.Gamespace
                     // resolved against the level, and the resulting centre is stored in TargetPos.
                     if (MoveBlend > 1f)
                     {
-                        Random Rand = new Random();
-
-
                         PosStart = Collision.Center;
 
                         if (WaypointTarget > -1)

@@ -89,7 +89,7 @@ namespace NightOfDoom2.Graphics
         /// <summary>
         /// The bullet's tracer from From to To, fading over a few frames.
         /// </summary>
-        public static void TestLaser1(Vector3 From, Vector3 To)
+        public static void BulletLaser(Vector3 From, Vector3 To)
         {
             Spawn(2, (From + To) / 2, Vector3.Zero, To - From, 0.5f, (To - From).Length(), 6);
         }
