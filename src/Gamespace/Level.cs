@@ -28,32 +28,32 @@ namespace NightOfDoom2.Gamespace
             ContentManager level = Game1.staticContent;
             string leveldata = level.Load<string>("Level");
             string[] EntityStringList = leveldata.Split(EntityDelimiter);
-            for (int gem = 0; gem < EntityStringList.Length-1; gem++)
+            for (int i = 0; i < EntityStringList.Length-1; i++)
             {
-                string[] StringList = EntityStringList[gem].Split(Delimiter);
+                string[] StringList = EntityStringList[i].Split(Delimiter);
                 StaticModel TempModel = new StaticModel();
                 TempModel.ModelID = int.Parse(StringList[0]);
-                float x = (float)int.Parse(StringList[1]);
+                float x = int.Parse(StringList[1]);
                 x = x / 100f;
-                float y = (float)int.Parse(StringList[2]);
+                float y = int.Parse(StringList[2]);
                 y = y / 100f;
-                float z = (float)int.Parse(StringList[3]);
+                float z = int.Parse(StringList[3]);
                 z = z / 100f;
                 Vector3 pos = new Vector3(x, y, z);
                 TempModel.Position = pos;
                 TempModel.Collision = RenderEntity3d_Manager.ModelList[TempModel.ModelID].BoundingBox;
                 TempModel.TranslatedCollision.Max = TempModel.Collision.Max + pos;
                 TempModel.TranslatedCollision.Min = TempModel.Collision.Min + pos;
-                float xrot = (float)int.Parse(StringList[4]);
+                float xrot = int.Parse(StringList[4]);
                 xrot = xrot / 100f;
-                float yrot = (float)int.Parse(StringList[5]);
+                float yrot = int.Parse(StringList[5]);
                 yrot = yrot / 100f;
-                float zrot = (float)int.Parse(StringList[6]);
+                float zrot = int.Parse(StringList[6]);
                 zrot = zrot / 100f;
                 TempModel.XRot = xrot;
                 TempModel.YRot = yrot;
                 TempModel.ZRot = zrot;
-                float scale = (float)int.Parse(StringList[7]);
+                float scale = int.Parse(StringList[7]);
                 scale = scale / 100f;
                 TempModel.Scale = scale;
                 int sol = int.Parse(StringList[8]);
@@ -82,27 +82,27 @@ namespace NightOfDoom2.Gamespace
                 StringList = leveldata.Split('|');
                 StaticModel TempModel = new StaticModel();
                 TempModel.ModelID = int.Parse(StringList[0]);
-                float x = (float)int.Parse(StringList[1]);
+                float x = int.Parse(StringList[1]);
                 x = x / 100f;
-                float y = (float)int.Parse(StringList[2]);
+                float y = int.Parse(StringList[2]);
                 y = y / 100f;
-                float z = (float)int.Parse(StringList[3]);
+                float z = int.Parse(StringList[3]);
                 z = z / 100f;
                 Vector3 pos = new Vector3(x, y, z);
                 TempModel.Position = pos;
                 TempModel.Collision = RenderEntity3d_Manager.ModelList[TempModel.ModelID].BoundingBox;
                 TempModel.TranslatedCollision.Max = TempModel.Collision.Max + pos;
                 TempModel.TranslatedCollision.Min = TempModel.Collision.Min + pos;
-                float xrot = (float)int.Parse(StringList[4]);
+                float xrot = int.Parse(StringList[4]);
                 xrot = xrot / 100f;
-                float yrot = (float)int.Parse(StringList[5]);
+                float yrot = int.Parse(StringList[5]);
                 yrot = yrot / 100f;
-                float zrot = (float)int.Parse(StringList[6]);
+                float zrot = int.Parse(StringList[6]);
                 zrot = zrot / 100f;
                 TempModel.XRot = xrot;
                 TempModel.YRot = yrot;
                 TempModel.ZRot = zrot;
-                float scale = (float)int.Parse(StringList[7]);
+                float scale = int.Parse(StringList[7]);
                 scale = scale / 100f;
                 TempModel.Scale = scale;
                 int sol = int.Parse(StringList[8]);
@@ -210,8 +210,6 @@ namespace NightOfDoom2.Gamespace
             {
                 for (int i = 0; i < ModelList.Count; i++)
                 {
-                    tempmatrix = Matrix.Identity;
-                
                     tempmatrix = Matrix.CreateFromYawPitchRoll(ModelList[i].YRot, ModelList[i].XRot, ModelList[i].ZRot);
                     tempmatrix = Matrix.Multiply(tempmatrix, Matrix.CreateScale(ModelList[i].Scale));
                     if (ModelList[i].ModelID != 98 || (GameCore.NoZombies && Level.Collisions))
@@ -410,9 +408,7 @@ namespace NightOfDoom2.Gamespace
 
                 for (int i = 0; i < ModelList.Count; i++)
                 {
-                    Vector3 hackVector;
-                    hackVector = ModelList[i].Position - Sphere.Center;
-                    if (hackVector.LengthSquared() < 10000)
+                    if ((ModelList[i].Position - Sphere.Center).LengthSquared() < 10000)
                     {
                         if (ModelList[i].Bounds == 0)
                         {
