@@ -234,7 +234,7 @@ namespace NightOfDoom2.Menu
 		/// Player-setup screen, shown while menustate is 3; starting here launches Game1.LoadModels
 		/// on a new thread and ends on state 4, loading.
 		/// </summary>
-		public static void OptionsUpdate()
+		public static void PlayerSetupUpdate()
 		{
             // On PC the setup screen is skipped: loading starts at once and menustate ends at 4.
             if (GameCore.ISPC)
@@ -300,12 +300,12 @@ namespace NightOfDoom2.Menu
 		{
 			if (GamePad.GetState(Index).Buttons.A == ButtonState.Pressed)
 			{
-				bool flag = false;
+				bool AlreadyJoined = false;
 				for(int i = 0; i<PlayerOrder.Count;i++)
 				{
-					if (PlayerOrder[i] == Index) { flag = true; }
+					if (PlayerOrder[i] == Index) { AlreadyJoined = true; }
 				}
-				if(!flag)
+				if(!AlreadyJoined)
 					PlayerOrder.Add(Index);
 			}
 			if(GamePad.GetState(Index).Buttons.B==ButtonState.Pressed&&Index!=ControllingPlayer)
@@ -668,7 +668,7 @@ namespace NightOfDoom2.Menu
 				case 3:
 					{
 						//player setup
-						OptionsUpdate();
+						PlayerSetupUpdate();
 						break;
 					}
 				case 4:
